@@ -273,55 +273,55 @@ namespace WFA条码机打印
                 {
                     PRINTER_INFO_2[] Printers = new PRINTER_INFO_2[pcReturned];
 
-                    // The buffer is walked by hand in the native PRINTER_INFO_2 field order, 4
-                    // bytes per field, which equals the pointer size only in a 32-bit process. A
-                    // record has 21 fields, so 84 bytes. offset is never reset, so record i starts
-                    // at base + 84 * i; for example, the third record starts at base + 168.
-                    int offset = pPrinterEnum.ToInt32();
+                    // The buffer is walked by hand in the native PRINTER_INFO_2 field order:
+                    // IntPtr.Size bytes for each of the 13 pointer fields and 4 for each of the 8
+                    // DWORD fields, so a record is 84 bytes in a 32-bit process and 136 in a 64-bit
+                    // one. offset is never reset, so record i starts at base + i * record size.
+                    long offset = pPrinterEnum.ToInt64();
 
                     for (int i = 0; i < pcReturned; i++)
                     {
                         // Each text field in the buffer is a pointer. It is read first and then
                         // followed to the string, and a null pointer gives a null string.
                         Printers[i].pServerName = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pPrinterName = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
                         Printers[i].pShareName = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pPortName = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pDriverName = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pComment = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pLocation = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         // pDevMode and pSecurityDescriptor are kept as raw addresses and are not
                         // followed here.
                         Printers[i].pDevMode = System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pSepFile = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pPrintProcessor = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pDatatype = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pParameters = System.Runtime.InteropServices.Marshal.PtrToStringAuto(System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset)));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].pSecurityDescriptor = System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset));
-                        offset += 4;
+                        offset += IntPtr.Size;
 
                         Printers[i].Attributes = (uint)System.Runtime.InteropServices.Marshal.ReadIntPtr(new IntPtr(offset));
                         offset += 4;
