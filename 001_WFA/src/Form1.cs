@@ -195,6 +195,11 @@ namespace WFA条码机打印
                SuppressUnmanagedCodeSecurity]
             internal static extern bool OpenPrinter([MarshalAs(UnmanagedType.LPTStr)] string printerName, out IntPtr phPrinter, ref structPrinterDefaults pd);
 
+            [DllImport("winspool.Drv", EntryPoint = "ClosePrinter", SetLastError = true, ExactSpelling = true,
+               CallingConvention = CallingConvention.StdCall),
+               SuppressUnmanagedCodeSecurity]
+            internal static extern bool ClosePrinter(IntPtr hPrinter);
+
             /// <summary>
             /// CONNECTIONS and FAVORITE share 0x4, so once flags are combined the two cannot be
             /// told apart.
@@ -369,6 +374,7 @@ namespace WFA条码机打印
 
                 // An empty array here makes GetPrinterList return an empty list, so TiaoMaPrint
                 // then finds no barcode printer.
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(pPrinterEnum);
                 return new PRINTER_INFO_2[0];
 
 
@@ -500,30 +506,39 @@ namespace WFA条码机打印
                 #region 条码机
                 using (WindowsFormsApplication1.CrystalReport1 crt = new WindowsFormsApplication1.CrystalReport1())
                 {
-
-                    for (int i = 0; i < dt.Rows.Count; i++)
+                    try
                     {
-                        // Copy keeps the columns and rows, and Clear then drops the rows, so dt1
-                        // holds only row i. Binding one row per pass makes each PrintToPrinter
-                        // call print one label, so two records give two print jobs.
-                        DataTable dt1 = dt.Copy();
-                        dt1.Clear();
-                        dt1.Rows.Add(dt.Rows[i].ItemArray);
-                        crt.SetDataSource(dt1);
 
-                        IntPtr hPrinter = IntPtr.Zero;
+                        for (int i = 0; i < dt.Rows.Count; i++)
+                        {
+                            // Copy keeps the columns and rows, and Clear then drops the rows, so dt1
+                            // holds only row i. Binding one row per pass makes each PrintToPrinter
+                            // call print one label, so two records give two print jobs.
+                            DataTable dt1 = dt.Copy();
+                            dt1.Clear();
+                            dt1.Rows.Add(dt.Rows[i].ItemArray);
+                            crt.SetDataSource(dt1);
 
-                        structPrinterDefaults defaults = new structPrinterDefaults();
+                            IntPtr hPrinter = IntPtr.Zero;
 
-                        OpenPrinter(tiaomaPrinterName, out hPrinter, ref defaults);
-                        // Prints 1 copy, collated, pages 1 to 9999, so every page the single-row
-                        // report produces is printed.
-                        crt.PrintToPrinter(1, true, 1, 9999);
+                            structPrinterDefaults defaults = new structPrinterDefaults();
+
+                            OpenPrinter(tiaomaPrinterName, out hPrinter, ref defaults);
+                            // The handle is not used to print, so it is closed again at once.
+                            ClosePrinter(hPrinter);
+                            // Prints 1 copy, collated, pages 1 to 9999, so every page the single-row
+                            // report produces is printed.
+                            crt.PrintToPrinter(1, true, 1, 9999);
+                        }
                     }
-                    // The previous default is restored only after the last label has been sent.
-                    if (needSetPrinter != 0)
+                    finally
                     {
-                        SetDefaultPrinter(defaultPrinterName);
+                        // The previous default is restored after the last label has been sent, or
+                        // when a label fails to print.
+                        if (needSetPrinter != 0)
+                        {
+                            SetDefaultPrinter(defaultPrinterName);
+                        }
                     }
                 }
                 #endregion
@@ -600,24 +615,31 @@ namespace WFA条码机打印
                 #region 条码机
                 using (WindowsFormsApplication1.CrystalReport1 crt = new WindowsFormsApplication1.CrystalReport1())
                 {
-
-                    for (int i = 0; i < dt.Rows.Count; i++)
+                    try
                     {
-                        DataTable dt1 = dt.Copy();
-                        dt1.Clear();
-                        dt1.Rows.Add(dt.Rows[i].ItemArray);
-                        crt.SetDataSource(dt1);
 
-                        IntPtr hPrinter = IntPtr.Zero;
+                        for (int i = 0; i < dt.Rows.Count; i++)
+                        {
+                            DataTable dt1 = dt.Copy();
+                            dt1.Clear();
+                            dt1.Rows.Add(dt.Rows[i].ItemArray);
+                            crt.SetDataSource(dt1);
 
-                        structPrinterDefaults defaults = new structPrinterDefaults();
+                            IntPtr hPrinter = IntPtr.Zero;
 
-                        OpenPrinter(tiaomaPrinterName, out hPrinter, ref defaults);
-                        crt.PrintToPrinter(1, true, 1, 9999);
+                            structPrinterDefaults defaults = new structPrinterDefaults();
+
+                            OpenPrinter(tiaomaPrinterName, out hPrinter, ref defaults);
+                            ClosePrinter(hPrinter);
+                            crt.PrintToPrinter(1, true, 1, 9999);
+                        }
                     }
-                    if (needSetPrinter != 0)
+                    finally
                     {
-                        SetDefaultPrinter(defaultPrinterName);
+                        if (needSetPrinter != 0)
+                        {
+                            SetDefaultPrinter(defaultPrinterName);
+                        }
                     }
                 }
                 #endregion

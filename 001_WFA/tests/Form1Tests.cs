@@ -114,6 +114,19 @@ namespace WFA条码机打印.Tests
         }
 
         [Fact]
+        public void APrintThatFailsStillRestoresTheDefault()
+        {
+            Printers("HP LaserJet 1020", "HP LaserJet 1020", "TSC TTP-244 Pro");
+            // A file where the jobs folder goes: the spooler can start no job, as when offline.
+            File.WriteAllText(Path.Combine(spooler, "jobs"), "");
+
+            Assert.Throws<InvalidOperationException>(() => ClickPrint());
+            Assert.Equal("HP LaserJet 1020", DQTiaoXingMaDaYin.GetDeaultPrinterName());
+            Assert.Throws<InvalidOperationException>(() => new DQTiaoXingMaDaYin().TiaoMaPrint(new List<DQTiaoMaModal> { new DQTiaoMaModal() }));
+            Assert.Equal("HP LaserJet 1020", DQTiaoXingMaDaYin.GetDeaultPrinterName());
+        }
+
+        [Fact]
         public void DqTiaoMaLabelsPrintEveryRecordField()
         {
             Printers("HP LaserJet 1020", "HP LaserJet 1020", "TSC TTP-244 Pro");

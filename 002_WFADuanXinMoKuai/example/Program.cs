@@ -34,8 +34,8 @@ namespace DuanXinShiLi
                 }
             });
             Console.WriteLine(sender.Remark + (connected ? " 已连接" : " 连接失败"));
-            Console.WriteLine("sucess: " + sucess.TrimEnd('\0'));
-            Console.WriteLine("fail: " + fail.TrimEnd('\0'));
+            Console.WriteLine("sucess: " + sucess);
+            Console.WriteLine("fail: " + fail);
             Console.WriteLine("DuanXinTiaoShu: " + sender.DuanXinTiaoShu);
             return connected ? 0 : 1;
         }

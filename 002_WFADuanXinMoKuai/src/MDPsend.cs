@@ -83,7 +83,9 @@ namespace WFADuanXinMoKuai
         public bool LoginServer(string strserver, string strport, string struser, string strpwd)
          {
              // int.Parse throws on a non-numeric port before anything is opened. A zero handle is
-             // treated as failure and returns false with no dialog.
+             // treated as failure and returns false with no dialog. A connection left open by an
+             // earlier login is closed first.
+             CloseSk();
              MDPHandle=SkOpen(strserver, int.Parse(strport));
              int return1 = 0;
              if (MDPHandle != 0)
@@ -126,7 +128,7 @@ namespace WFADuanXinMoKuai
          public   string GetFailList(int ContentType, string SendTime, string SendPhone, string SendMes)
          {
              // Each list buffer is a fixed 1024 bytes. The sizes written back by the call are not
-             // read.
+             // read; the unused '\0' bytes after a list are trimmed off.
              Int32 SucListSize = 1024;
              Int32 FailListSize = 1024;
              int return1 = -1;
@@ -153,9 +155,7 @@ namespace WFADuanXinMoKuai
              }
 
 
-             // The whole 1024-byte buffer is decoded as GB2312, so unused bytes after the list
-             // come through as '\0' characters.
-             string strFailspnum = System.Text.Encoding.GetEncoding("gb2312").GetString(FailList);
+             string strFailspnum = System.Text.Encoding.GetEncoding("gb2312").GetString(FailList).TrimEnd('\0');
              return strFailspnum;
 
          }
@@ -297,10 +297,10 @@ namespace WFADuanXinMoKuai
              }
 
 
-             // Both out strings are decoded from the full buffers even when the send failed. In
-             // that case they hold whatever the call wrote, or zeros.
-             fail = System.Text.Encoding.GetEncoding("gb2312").GetString(FailList);
-             sucess = System.Text.Encoding.GetEncoding("gb2312").GetString(SuccList);
+             // Both out strings are decoded even when the send failed. In that case they hold
+             // whatever the call wrote, or are empty.
+             fail = System.Text.Encoding.GetEncoding("gb2312").GetString(FailList).TrimEnd('\0');
+             sucess = System.Text.Encoding.GetEncoding("gb2312").GetString(SuccList).TrimEnd('\0');
 
 
 

@@ -154,8 +154,8 @@ namespace WFADuanXinMoKuai.Tests
 
             Run(() => mdp.DuanXinFaSong("13800000000,13900000000", "取衣", out fail, out sucess));
 
-            Assert.Equal("13800000000,13900000000", sucess.TrimEnd('\0'));
-            Assert.Equal("", fail.TrimEnd('\0'));
+            Assert.Equal("13800000000,13900000000", sucess);
+            Assert.Equal("", fail);
             Assert.Equal(new[] { "demo\t\t\t13800000000\t取衣", "demo\t\t\t13900000000\t取衣" }, Outbox());
             Assert.Equal("98", mdp.CheckPoint());
             Assert.Equal(new[] { "短信发送成功!" }, said);
@@ -171,7 +171,7 @@ namespace WFADuanXinMoKuai.Tests
 
             Run(() => mdp.DuanXinFaSong("13800000000", "取衣", out fail, out sucess));
 
-            Assert.Equal("13800000000", sucess.TrimEnd('\0'));
+            Assert.Equal("13800000000", sucess);
             Assert.Single(Outbox());
             Assert.Equal(new[] { "短信发送成功!" }, said);
         }
@@ -185,8 +185,8 @@ namespace WFADuanXinMoKuai.Tests
 
             Run(() => mdp.DuanXinFaSong("13800000000,13900000000", "取衣", out fail, out sucess));
 
-            Assert.Equal("13800000000,13900000000", fail.TrimEnd('\0'));
-            Assert.Equal("", sucess.TrimEnd('\0'));
+            Assert.Equal("13800000000,13900000000", fail);
+            Assert.Equal("", sucess);
             Assert.Empty(Outbox());
             Assert.Equal(new[] { "费用不足 请核实！", "费用不足 请核实！" }, said);
         }
@@ -204,7 +204,7 @@ namespace WFADuanXinMoKuai.Tests
                 failList = mdp.GetFailList(101, "", "13900000000,取衣人", "取衣");
             });
 
-            Assert.Equal("取衣人", failList.TrimEnd('\0'));
+            Assert.Equal("取衣人", failList);
             Assert.Equal(new[] { "demo\t8001\t2026-12-15 09:00:00\t13800000000\t取衣", "demo\t\t\t13900000000\t取衣" }, Outbox());
             Assert.Equal(new[] { "短信发送成功!返回状态码是：0!", "短信发送成功!返回状态码是：0!" }, said);
         }
