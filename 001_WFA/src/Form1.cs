@@ -21,46 +21,46 @@ namespace WFA条码机打印
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
-            DQTiaoMaModal_New aa = new DQTiaoMaModal_New();
+            DQTiaoMaModal_New dqTiaoMaModal1 = new DQTiaoMaModal_New();
            
-            aa.BiaoPai = "森马";
-            aa.DianName = "示例市示例路";
-            aa.JiaHao = "B0760-03";
-            aa.KeHuName = "张三";
-            aa.KeHuPhone = "13800000000";
-            aa.LuMing = "示例";
-            aa.PinMing = "衬衫";
-            aa.QuYiTime = "05-24";
-            aa.ShouYiTime = "05-19";
-            aa.TiaoMaHao = "0202225";
-            aa.YanSe = "黄色";
-            aa.ZhuangTai = "瑕疵 附件";
+            dqTiaoMaModal1.BiaoPai = "森马";
+            dqTiaoMaModal1.DianName = "示例市示例路";
+            dqTiaoMaModal1.JiaHao = "B0760-03";
+            dqTiaoMaModal1.KeHuName = "张三";
+            dqTiaoMaModal1.KeHuPhone = "13800000000";
+            dqTiaoMaModal1.LuMing = "示例";
+            dqTiaoMaModal1.PinMing = "衬衫";
+            dqTiaoMaModal1.QuYiTime = "05-24";
+            dqTiaoMaModal1.ShouYiTime = "05-19";
+            dqTiaoMaModal1.TiaoMaHao = "0202225";
+            dqTiaoMaModal1.YanSe = "黄色";
+            dqTiaoMaModal1.ZhuangTai = "瑕疵 附件";
             // ZongjianShu is a value carried onto the label row, not a label count. The number of
             // labels equals the number of records in the list, here 2.
-            aa.ZongjianShu = 6;
-            DQTiaoMaModal_New bb = new DQTiaoMaModal_New();
+            dqTiaoMaModal1.ZongjianShu = 6;
+            DQTiaoMaModal_New dqTiaoMaModal2 = new DQTiaoMaModal_New();
             
-            bb.BiaoPai = "森马";
-            bb.DianName = "示例路店";
-            bb.JiaHao = "B0760-03";
-            bb.KeHuName = "张三";
-            bb.KeHuPhone = "13900000000";
-            bb.LuMing = "示例";
-            bb.PinMing = "衬衫";
-            bb.QuYiTime = "05-24";
-            bb.ShouYiTime = "05-19";
-            bb.TiaoMaHao = "0202226";
-            bb.YanSe = "黄色";
-            bb.ZhuangTai = "瑕疵 附件";
-            bb.ZongjianShu = 6;
-            List<DQTiaoMaModal_New> cc = new List<DQTiaoMaModal_New>();
+            dqTiaoMaModal2.BiaoPai = "森马";
+            dqTiaoMaModal2.DianName = "示例路店";
+            dqTiaoMaModal2.JiaHao = "B0760-03";
+            dqTiaoMaModal2.KeHuName = "张三";
+            dqTiaoMaModal2.KeHuPhone = "13900000000";
+            dqTiaoMaModal2.LuMing = "示例";
+            dqTiaoMaModal2.PinMing = "衬衫";
+            dqTiaoMaModal2.QuYiTime = "05-24";
+            dqTiaoMaModal2.ShouYiTime = "05-19";
+            dqTiaoMaModal2.TiaoMaHao = "0202226";
+            dqTiaoMaModal2.YanSe = "黄色";
+            dqTiaoMaModal2.ZhuangTai = "瑕疵 附件";
+            dqTiaoMaModal2.ZongjianShu = 6;
+            List<DQTiaoMaModal_New> dqTiaoMaModals = new List<DQTiaoMaModal_New>();
 
-            DQTiaoXingMaDaYin ff = new DQTiaoXingMaDaYin();
+            DQTiaoXingMaDaYin tiaoXingMaDaYin = new DQTiaoXingMaDaYin();
 
 
-            cc.Add(aa);
-            cc.Add(bb);
-            ff.TiaoMaPrint(cc);
+            dqTiaoMaModals.Add(dqTiaoMaModal1);
+            dqTiaoMaModals.Add(dqTiaoMaModal2);
+            tiaoXingMaDaYin.TiaoMaPrint(dqTiaoMaModals);
         }
 
         private void Form1_Load(object sender, EventArgs e)
@@ -448,13 +448,13 @@ namespace WFA条码机打印
                     // not preferred over Argox across entries, only within a single name.
                     for (int i = 0; i < printerNameList.Count; i++)
                     {
-                        string sds = printerNameList[i].ToString();
-                        if (sds.IndexOf("TSC") != -1)
+                        string printerName = printerNameList[i].ToString();
+                        if (printerName.IndexOf("TSC") != -1)
                         {
                             tiaomaPrinterName = printerNameList[i].ToString();
                             break;
                         }
-                        else if (sds.IndexOf("Argox") != -1)
+                        else if (printerName.IndexOf("Argox") != -1)
                         {
                             tiaomaPrinterName = printerNameList[i].ToString();
                             break;
@@ -570,13 +570,13 @@ namespace WFA条码机打印
 
                     for (int i = 0; i < printerNameList.Count; i++)
                     {
-                        string sds = printerNameList[i].ToString();
-                        if (sds.IndexOf("TSC") != -1)
+                        string printerName = printerNameList[i].ToString();
+                        if (printerName.IndexOf("TSC") != -1)
                         {
                             tiaomaPrinterName = printerNameList[i].ToString();
                             break;
                         }
-                        else if (sds.IndexOf("Argox") != -1)
+                        else if (printerName.IndexOf("Argox") != -1)
                         {
                             tiaomaPrinterName = printerNameList[i].ToString();
                             break;
