@@ -138,9 +138,9 @@ namespace WFADuanXinMoKuai
         {
            // The port number is the name minus its first three characters, for example "COM3"
            // gives 3. A shorter value or a non-numeric remainder throws.
-           uint SerialPort1=uint.Parse(SerialPort.ToString().Remove(0,3));
-           uint BaudRate1 =uint.Parse(BaudRate.ToString());
-           if (Sms_Link(SerialPort1, BaudRate1))
+           uint ComPort=uint.Parse(SerialPort.ToString().Remove(0,3));
+           uint ComBaudRate =uint.Parse(BaudRate.ToString());
+           if (Sms_Link(ComPort, ComBaudRate))
            {
                DuanXinModal.IsReady = true;
                // The port name itself is stored, not the number, so the reconnect in DuanXinFaSong
