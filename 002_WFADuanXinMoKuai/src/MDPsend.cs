@@ -385,13 +385,13 @@ namespace WFADuanXinMoKuai
         public string CheckPoint()
         {
             int return1;
-            int intN;
+            int freePoints;
             if (IsOnline)
             {
-                return1 = SkQueryAccu(MDPHandle, out intN);
+                return1 = SkQueryAccu(MDPHandle, out freePoints);
                 if (return1 == 0)
                 {
-                    return intN.ToString();
+                    return freePoints.ToString();
                 }
                 else
                 {
