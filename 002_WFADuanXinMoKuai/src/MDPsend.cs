@@ -155,8 +155,7 @@ namespace WFADuanXinMoKuai
              }
 
 
-             string strFailspnum = System.Text.Encoding.GetEncoding("gb2312").GetString(FailList).TrimEnd('\0');
-             return strFailspnum;
+             return System.Text.Encoding.GetEncoding("gb2312").GetString(FailList).TrimEnd('\0');
 
          }
         /// <summary>
